@@ -23,7 +23,6 @@ namespace Obsalin
                     BtnProses.Enabled = false;
                     checkpoint = 3;
                     Session.Category = Category.Text;
-                    Session.TargetLimit = Convert.ToInt32(LimitResults.Text);
                     Session.IsDebug = IsDebug.Checked;
                     Session.IsLoadImage = IsLoadImages.Checked;
                     checkpoint = 4;
@@ -76,6 +75,7 @@ namespace Obsalin
                     SaveSession(false);
                     checkpoint = 6;
                     await Browser.InitDriver("");
+                    await ScrapeListAsync();
                 }
             }
             catch (Exception ex)

@@ -264,7 +264,7 @@ namespace Obsalin
                 }
                 step = 22;
                 Browser.WebView.CoreWebView2.Navigate(lastUrl);
-                string message = Sunny.UI.BaseConfig<CT>.Current.Completed.Replace(Module1.SERT("", 1905311042), ToolName);
+                string message = string.Format(Sunny.UI.BaseConfig<CT>.Current.Completed, ToolName);
                 AddLog(message, Module1.SERT("坞坹坱坸", 211638039), true);
                 ShowSuccessDialog(message, true);
             }

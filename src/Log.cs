@@ -1,0 +1,11 @@
+using System;
+
+namespace Obsalin
+{
+    public class Log
+    {
+        public DateTime Time { get; set; }
+        public string Type { get; set; }
+        public string Message { get; set; }
+    }
+}
