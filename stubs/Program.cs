@@ -30,7 +30,7 @@ namespace Obsalin
                     App.IsiListKode(plugin.FrmPlugin.ToolId, 201, code.Key, code.Value);
             }
             FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = DockStyle.Top, AutoSize = true };
-            buttons.Controls.Add(HostButton("Start", () => plugin.Start()));
+            buttons.Controls.Add(HostButton("Start", async () => await plugin.Start()));
             buttons.Controls.Add(HostButton("Stop", plugin.Stop));
             buttons.Controls.Add(HostButton("Reset count", plugin.ResetCount));
             menu.Window = plugin.PluginForm();
