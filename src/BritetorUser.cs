@@ -4,6 +4,6 @@ namespace Obsalin
 {
 	public class BritetorUser
 	{
-		public BritetorUser data { get; set; }
+		public BritetorUserData data { get; set; }
 	}
 }

@@ -70,7 +70,7 @@ namespace Obsalin
                     checkpoint = 5;
                     timerSaveSetting.Enabled = true;
                     timerSaveToDb.Enabled = true;
-                    Session.LastUpdate = DateTime.Now;
+                    Session.LastUpdate = DateTime.UtcNow;
 
                     SaveSession(false);
                     checkpoint = 6;
@@ -81,6 +81,8 @@ namespace Obsalin
             catch (Exception ex)
             {
                 AddLog(string.Format("Error Checkpoint {0} , !!! {1}", checkpoint, ex.Message), $"PROSES", true);
+                StopScrape();
+                timerSaveSetting.Enabled = false;
             }
         }
     }

@@ -211,7 +211,7 @@ namespace Obsalin
                             added.tabRes.State = 300;
                             added.tabRes.Country = 300;
                             Invoke(new Action(added.gf));
-                            Session.LastUpdate = DateTime.Now;
+                            Session.LastUpdate = DateTime.UtcNow;
                             SaveSession(false);
                             if (menuCallSite == null)
                             {
@@ -248,7 +248,7 @@ namespace Obsalin
                 StopScrape();
                 timerSaveSetting.Enabled = false;
                 Session.LastProcess = Module1.SERT("", 2058850166);
-                Session.LastUpdate = DateTime.Now;
+                Session.LastUpdate = DateTime.UtcNow;
                 SaveSession(false);
                 step = 21;
                 int maxWait = 10000;
@@ -271,6 +271,8 @@ namespace Obsalin
             catch (Exception ex)
             {
                 AddLog(string.Format(Module1.SERT("ନଞନଞବଣହପଣବէؿ؋ܵ٧وܭٙث٧وےܭٛممٝܭژؼئؽؽإبيت", 1769657513), step, ex.Message), Module1.SERT("׈", 2134262426), true);
+                StopScrape();
+                timerSaveSetting.Enabled = false;
             }
         }
     }

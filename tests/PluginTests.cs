@@ -40,8 +40,15 @@ public class PluginTests
         Page("other", "<h1>Other 5550303</h1>");
         string list = Page("list", "<a href='d1.html'>A</a><a href='other.html'>O</a><a href='d1.html'>A</a><a href='d2.html'>B</a><a href='d3.html'>C</a>");
         AppPlugin plugin = Open(new AppSettings { FilterUrls = @"/d\d\.html$" });
+        Run(plugin, Page("badlink", "<a href='http://[x'>X</a>"), "1", ((Button)Find(plugin, "BtnProses")).PerformClick);
+        Until(() => Find(plugin, "BtnProses").Enabled && !plugin.FrmPlugin.Session.IsProcessing);
+        App.IsiListKode(plugin.FrmPlugin.ToolId, 201, "", "//h1[");
+        Run(plugin, list, "1", ((Button)Find(plugin, "BtnProses")).PerformClick);
+        Until(() => Find(plugin, "BtnProses").Enabled && !plugin.FrmPlugin.Session.IsProcessing);
+        App.IsiListKode(plugin.FrmPlugin.ToolId, 201, "", "//h1");
 
         Run(plugin, list, BaseConfig<CT>.Current.WaitingValue, ((Button)Find(plugin, "BtnProses")).PerformClick);
+        Until(() => Dialog("Success") != null);
 
         Assert.Equal(new[] { "Acme 5550101", "Bolt 5550202" }, plugin.FrmPlugin.Result.Datas.Select(x => x.Name));
         HostMenu menu = (HostMenu)plugin.FrmPlugin.FrmMenu;
@@ -72,6 +79,7 @@ public class PluginTests
         AppPlugin plugin = Open(new AppSettings { IsSaveOnlyHasPhone = true });
 
         Run(plugin, list, "1", () => plugin.Start());
+        Until(() => Dialog("Success") != null);
 
         Assert.Single(plugin.FrmPlugin.Result.Datas);
         Assert.Empty(((HostMenu)plugin.FrmPlugin.FrmMenu).Leads["1"]);
@@ -98,7 +106,6 @@ public class PluginTests
         ((TreeView)Find(plugin, "SaveToList")).Nodes[0].Checked = true;
         Find(plugin, "LimitResults").Text = limit;
         start();
-        Until(() => Dialog("Success") != null);
     }
 
     private static string Page(string name, string body)
