@@ -96,39 +96,37 @@ namespace Obsalin
             }
         }
 
-        private sealed class k
+        private sealed class TargetCounter
         {
-            public FrmSynoLia fy;
+            public FrmSynoLia Form;
             public int Total;
 
-            public void fz()
+            public void ShowProgress()
             {
-                fy.Progres.Maximum = Total;
-                fy.Progres.Value = 0;
-                fy.Progres.Visible = true;
+                Form.Progres.Maximum = Total;
+                Form.Progres.Value = 0;
+                Form.Progres.Visible = true;
             }
         }
 
-        private sealed class l
+        private sealed class TargetItem
         {
-            public k ga;
+            public TargetCounter Counter;
             public Lead Dt;
 
-            public bool gb(Lead x) => x.ExtId == Dt.ExtId;
+            public bool HasSameExtId(Lead x) => x.ExtId == Dt.ExtId;
 
-            public bool gc(LeadTarget x) => x.Url == Dt.Url;
-
-            public bool gd(LeadTarget x) => gc(x);
+            public bool HasSameUrl(LeadTarget x) => x.Url == Dt.Url;
         }
 
-        private sealed class m
+        private sealed class AddedLead
         {
-            public l ge;
+            public TargetItem Item;
             public TabResult tabRes;
 
-            public void gf()
+            public void SetColumnWidths()
             {
-                DataGridViewColumnCollection columns = ge.ga.fy.Result.Columns;
+                DataGridViewColumnCollection columns = Item.Counter.Form.Result.Columns;
                 columns["Name"].Width = tabRes.Name;
                 columns["Phone"].Width = tabRes.Phone;
                 columns["City"].Width = tabRes.City;

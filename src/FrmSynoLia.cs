@@ -21,8 +21,8 @@ namespace Obsalin
             string lastUrl = "";
             try
             {
-                k counter = new k();
-                counter.fy = this;
+                TargetCounter counter = new TargetCounter();
+                counter.Form = this;
                 if (IsDevelopment)
                 {
                     App.IsiListKode(ToolId, 201, Module1.SERT("", 331272583), Module1.SERT("", 1220257894));
@@ -37,13 +37,13 @@ namespace Obsalin
                 step = 1;
                 int index = 0;
                 counter.Total = Session.Targets.Count;
-                Invoke(new Action(counter.fz));
+                Invoke(new Action(counter.ShowProgress));
                 step = 2;
                 List<LeadTarget> targets = Session.Targets.ToList();
                 foreach (LeadTarget target in targets)
                 {
-                    l item = new l();
-                    item.ga = counter;
+                    TargetItem item = new TargetItem();
+                    item.Counter = counter;
                     if (!Session.IsProcessing)
                     {
                         return;
@@ -52,7 +52,7 @@ namespace Obsalin
                     item.Dt = target.Adapt<Lead>();
                     index = index + 1;
                     lastUrl = item.Dt.Url;
-                    AddLog(string.Format(Module1.SERT("≤∯≢∿∷≤∮≢∰≤∭≢∶∿∥∿≤∬≢", 216408607), Sunny.UI.BaseConfig<CT>.Current.GetDetail, index, item.ga.Total, item.Dt.Name), Module1.SERT("밟밸배밹", 1076608086), true);
+                    AddLog(string.Format(Module1.SERT("≤∯≢∿∷≤∮≢∰≤∭≢∶∿∥∿≤∬≢", 216408607), Sunny.UI.BaseConfig<CT>.Current.GetDetail, index, item.Counter.Total, item.Dt.Name), Module1.SERT("밟밸배밹", 1076608086), true);
                     await Browser.NavigateAndWaitAsync(item.Dt.Url, 30000);
                     if (!Session.IsProcessing)
                     {
@@ -173,11 +173,11 @@ namespace Obsalin
                         }
                     }
                     step = 10;
-                    Lead duplicate = Result.Datas.FirstOrDefault(item.gb);
+                    Lead duplicate = Result.Datas.FirstOrDefault(item.HasSameExtId);
                     if (duplicate != null)
                     {
                         AddLog(string.Format(Module1.SERT("ữọỜỬọỜỉềỄẈớỜọỘẈồẘổẈẒẈồẙổẈẅẈồẚổ", 595271336), step, item.Dt.Url, Sunny.UI.BaseConfig<CT>.Current.DuplicateData), Module1.SERT("쇷쇐쇘쇑", 1897513406), true);
-                        Session.Targets.RemoveAll(item.gc);
+                        Session.Targets.RemoveAll(item.HasSameUrl);
                     }
                     else
                     {
@@ -199,18 +199,18 @@ namespace Obsalin
                         step = 16;
                         if (!string.IsNullOrEmpty(item.Dt.ExtId))
                         {
-                            m added = new m();
-                            added.ge = item;
+                            AddedLead added = new AddedLead();
+                            added.Item = item;
                             step = 19;
-                            Session.Targets.RemoveAll(added.ge.gd);
-                            Result.AddData(added.ge.Dt);
+                            Session.Targets.RemoveAll(added.Item.HasSameUrl);
+                            Result.AddData(added.Item.Dt);
                             added.tabRes = new TabResult();
                             added.tabRes.Name = 400;
                             added.tabRes.Phone = 300;
                             added.tabRes.City = 300;
                             added.tabRes.State = 300;
                             added.tabRes.Country = 300;
-                            Invoke(new Action(added.gf));
+                            Invoke(new Action(added.SetColumnWidths));
                             Session.LastUpdate = DateTime.UtcNow;
                             SaveSession(false);
                             if (menuCallSite == null)
