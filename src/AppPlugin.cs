@@ -1,6 +1,4 @@
-using Obsalin;
 using System.Threading.Tasks;
-using System.Windows.Forms;
 
 namespace Obsalin
 {
@@ -50,7 +48,7 @@ namespace Obsalin
         /// </summary>
         public void Stop()
         {
-            ((Form)FrmPlugin).Close();
+            FrmPlugin.Close();
         }
 
         public void ResetCount()

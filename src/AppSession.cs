@@ -14,10 +14,7 @@ namespace Obsalin
         public string LastProcess { get; set; }
         public string SearchKeyword { get; set; }
         public string Category { get; set; }
-        /// <summary>
-        /// Evaluates to 10 at compile time.
-        /// </summary>
-        public int TargetLimit { get; set; } = 6 + 4;
+        public int TargetLimit { get; set; } = 10;
 
         public bool IsDebug { get; set; } = false;
 

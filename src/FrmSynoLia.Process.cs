@@ -15,7 +15,7 @@ namespace Obsalin
             try
             {
                 checkpoint = 1;
-                if (!string.IsNullOrEmpty(SaveToList.Text) == false)
+                if (string.IsNullOrEmpty(SaveToList.Text))
                     ShowWarningDialog(BaseConfig<CT>.Current.SelectListBeforeStart);
                 else
                 {
@@ -80,7 +80,7 @@ namespace Obsalin
             }
             catch (Exception ex)
             {
-                AddLog(string.Format("Error Checkpoint {0} , !!! {1}", checkpoint, ex.Message), $"PROSES", true);
+                AddLog(string.Format("Error Checkpoint {0} , !!! {1}", checkpoint, ex.Message), "PROSES", true);
                 StopScrape();
                 timerSaveSetting.Enabled = false;
             }
